@@ -4,6 +4,8 @@ using TechTalk.SpecFlow.Plugins;
 using TechTalk.SpecFlow.UnitTestProvider;
 using TechTalk.SpecRun.Common;
 
+[assembly: RuntimePlugin(typeof(TechTalk.SpecRun.SpecFlowPlugin.Runtime.SpecFlowRuntimePlugin))]
+
 namespace TechTalk.SpecRun.SpecFlowPlugin.Runtime
 {
     /// <summary>
