@@ -11,9 +11,7 @@ using TechTalk.SpecRun.Common;
 namespace Example
 {
     /// <summary>
-    /// Plays the runner: loads the plug-in through the framework's container builder and runs one
-    /// feature through the engine it registers. --dry-run asks for a dry run, --no-runner runs the
-    /// feature with no runner attached.
+    /// Plays the runner and runs one feature through the engine that the loaded plug-in registers.
     /// </summary>
     public static class Program
     {
