@@ -53,18 +53,17 @@ namespace TechTalk.SpecRun.SpecFlowPlugin.Runtime
             // is grouped under the matching step phase; outside a scenario or block nothing is
             // marked.
             var currentScenarioBlock = _objectContainer.Resolve<IContextManager>().ScenarioContext?.CurrentScenarioBlock;
-            switch(currentScenarioBlock) {
-	            case ScenarioBlock.Given:
-		            SpecRunner.StartArrangeStep();
-		            break;
-	            case ScenarioBlock.When:
-		            SpecRunner.StartActStep();
-		            break;
-	            case ScenarioBlock.Then:
-		            SpecRunner.StartAssertStep();
-		            break;
-	            default:
-		            break;
+            switch (currentScenarioBlock)
+            {
+                case ScenarioBlock.Given:
+                    SpecRunner.StartArrangeStep();
+                    break;
+                case ScenarioBlock.When:
+                    SpecRunner.StartActStep();
+                    break;
+                case ScenarioBlock.Then:
+                    SpecRunner.StartAssertStep();
+                    break;
             }
             SpecRunner.WriteBusinessMessage(message);
         }
