@@ -30,7 +30,7 @@ namespace TechTalk.SpecRun.SpecFlowPlugin.Runtime
             _connector = new SpecFlowRunnerConnector();
         }
 
-        protected override void ExecuteStepMatch(TechTalk.SpecFlow.Bindings.BindingMatch match, object[] arguments, out TimeSpan duration)
+        protected override void ExecuteStepMatch(BindingMatch match, object[] arguments, out TimeSpan duration)
         {
             // In dry run no binding method is invoked, so the step reports zero duration instead
             // of a measured one.

@@ -19,7 +19,7 @@ namespace TechTalk.SpecRun.SpecFlowPlugin.Runtime
             // Binding may be absent, for example for an undefined step; method name and regex are
             // then left null.
             var stepBinding = contextManager?.StepContext?.StepInfo?.BindingMatch?.StepBinding;
-            System.Reflection.MethodInfo methodInfo = null;
+            MethodInfo methodInfo = null;
             var methodBinding = stepBinding as MethodBinding;
             if (methodBinding != null)
             {
