@@ -41,7 +41,7 @@ namespace TechTalk.SpecRun.SpecFlowPlugin.Runtime
             // all mapping to the same runtime provider.
             foreach (string supportedProviderName in SupportedAdditionalUnitTestProviders.List)
             {
-                container.RegisterTypeAs<SpecRunRuntimeProvider, IUnitTestRuntimeProvider>("SpecRun+" + supportedProviderName);
+                container.RegisterTypeAs<SpecRunRuntimeProvider, IUnitTestRuntimeProvider>(SpecRunUnitTestProviderName + "+" + supportedProviderName);
             }
         }
 
